@@ -19,7 +19,7 @@ namespace mygame
 		/// <param name="angle">描画時に回転させる角度</param>
 		/// <param name="scale">拡大</param>
 		public static void DrawSpr(Rectangle sprrect, Vector3 center, Vector2 sprcenter, float angle,
-			Vector2? scale, Color4? Col)
+			Vector2? scale, Color4? Col = null)
 		{
 			// Order is scale, then rotate about the sprite center, then move to center. angle is
 			// in degrees. A null Col means opaque white.

@@ -9,9 +9,9 @@ namespace mygame
 		/// </summary>
 		public static PointF[] CreatePointArray(params float[] f)
 		{
-			PointF[] p = new PointF[(int)f.Length/2*2];
+			PointF[] p = new PointF[(int)f.Length/2];
 
-			for (int i = 0; i < f.Length; i+= 2)
+			for (int i = 0; i + 1 < f.Length; i+= 2)
 			{
 				p[i/2] = new PointF(f[i], f[i + 1]);
 			}

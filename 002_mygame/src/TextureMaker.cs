@@ -59,14 +59,14 @@ namespace mygame
 			{
 				// srcの画像の y 列目の第0バイト先頭アドレスを
 				//  bmd.Scan0からstride * yバイトだけオフセットして
-				IntPtr src = new IntPtr(bmd.Scan0.ToInt32() + bmd.Stride * y);
+				IntPtr src = new IntPtr(bmd.Scan0.ToInt64() + bmd.Stride * y);
 
 				// src -> binarys
 				Marshal.Copy(src, binarys, 0, bmd.Width * 4);
 
 				// dstの画像の、 y 列目の、0バイト目に
 				// src(binarys) の内容をstride * Y バイト分オフセットしてコピー
-				Marshal.Copy(binarys, 0, new IntPtr(rect.Data.DataPointer.ToInt32() + rect.Pitch * y), bmd.Width * 4);
+				Marshal.Copy(binarys, 0, new IntPtr(rect.Data.DataPointer.ToInt64() + rect.Pitch * y), bmd.Width * 4);
 			}
 
 			bm.UnlockBits(bmd);
