@@ -122,8 +122,7 @@ namespace SlimDX.Direct3D9
 			using (var image = new Bitmap(new MemoryStream(memory)))
 			{
 				imageInformation = new ImageInformation { Width = image.Width, Height = image.Height };
-				// A size of 0 takes the image's own.
-				return new Texture(device, width > 0 ? width : image.Width, height > 0 ? height : image.Height, mipLevels, usage, format, pool);
+				return new Texture(device, image.Width, image.Height, mipLevels, usage, format, pool);
 			}
 		}
 
