@@ -1,13 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Drawing;
-using System.IO;
 using System.Linq;
-using System.Runtime.InteropServices;
-using System.Text;
 using System.Windows.Forms;
 using SlimDX;
-using SlimDX.Direct3D9;
 using Xunit;
 
 namespace mygame
