@@ -29,7 +29,7 @@ namespace mygame
 			count.Reset();
 			// Lives beyond the current one; a hit at 0 drives left negative and ends the game.
 			left = 2;
-			score = combo = maxcombo = 0;
+			score = combo = comboscore = maxcombo = 0;
 			beat = new int[4];
 			StoolLib.STStop(1);
 		}
@@ -205,7 +205,7 @@ namespace mygame
 			dev.SetRenderState(RenderState.DestinationBlend, Blend.InverseSourceAlpha);
 			dev.SetRenderState(RenderState.SourceBlend, Blend.SourceAlpha);
 
-			dev.SetRenderState(RenderState.CullMode, false);
+			dev.SetRenderState(RenderState.CullMode, Cull.None);
 			dev.SetRenderState(RenderState.Lighting, false);
 			dev.SetTextureStageState(0, TextureStage.ColorOperation, TextureOperation.Modulate);
 			dev.SetTextureStageState(0, TextureStage.ColorArg1, TextureArgument.Texture);

@@ -272,7 +272,7 @@ namespace mygame
 			// takes effect.
 			dev.SetRenderState<Blend>(RenderState.DestinationBlend, Blend.InverseSourceAlpha );
 			dev.SetRenderState<Blend>(RenderState.SourceBlend, Blend.SourceAlpha );
-			dev.SetRenderState(RenderState.CullMode, false);
+			dev.SetRenderState(RenderState.CullMode, Cull.None);
 			dev.SetRenderState(RenderState.Lighting, false);
 
 			dev.SetTextureStageState( 0, TextureStage.ColorOperation, TextureOperation.Modulate );

@@ -22,6 +22,7 @@ namespace SlimDX.Direct3D9
 	public enum TextureArgument { Texture, Diffuse }
 	public enum SamplerState { MagFilter, MinFilter, MipFilter }
 	public enum TextureFilter { None, Point, Linear }
+	public enum Cull { None = 1 }
 	public enum ClearFlags { Target }
 	[Flags]
 	public enum VertexFormat { Position = 2, Diffuse = 0x40, Texture1 = 0x100 }
