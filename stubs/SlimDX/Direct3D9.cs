@@ -1,8 +1,7 @@
 // Stand-in for SlimDX.Direct3D9: only the members the games call. Direct3D is a renderer that
-// does not run here, so the device and the sprite keep what they are given and draw nothing.
+// does not run here, so the device and the sprite take what they are given and draw nothing.
 // Textures are real where the games read a result: image sizes, and locked memory.
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -48,21 +47,19 @@ namespace SlimDX.Direct3D9
 
 	public class Device : IDisposable
 	{
-		readonly Dictionary<object, object> states = new Dictionary<object, object>();
-
 		public Device(Direct3D direct3D, int adapter, DeviceType type, IntPtr window, CreateFlags flags, PresentParameters parameters) { }
 
 		public VertexFormat VertexFormat { get; set; }
 
-		public void SetTransform(TransformState state, Matrix value) { states[state] = value; }
-		public void SetRenderState(RenderState state, bool value) { states[state] = value; }
-		public void SetRenderState(RenderState state, int value) { states[state] = value; }
-		public void SetRenderState<T>(RenderState state, T value) where T : struct { states[state] = value; }
-		public void SetTextureStageState(int stage, TextureStage state, TextureOperation value) { states[state] = value; }
-		public void SetTextureStageState(int stage, TextureStage state, TextureArgument value) { states[state] = value; }
-		public void SetSamplerState(int sampler, SamplerState state, int value) { states[state] = value; }
-		public void SetSamplerState(int sampler, SamplerState state, TextureFilter value) { states[state] = value; }
-		public void SetTexture(int stage, Texture texture) { states[stage] = texture; }
+		public void SetTransform(TransformState state, Matrix value) { }
+		public void SetRenderState(RenderState state, bool value) { }
+		public void SetRenderState(RenderState state, int value) { }
+		public void SetRenderState<T>(RenderState state, T value) where T : struct { }
+		public void SetTextureStageState(int stage, TextureStage state, TextureOperation value) { }
+		public void SetTextureStageState(int stage, TextureStage state, TextureArgument value) { }
+		public void SetSamplerState(int sampler, SamplerState state, int value) { }
+		public void SetSamplerState(int sampler, SamplerState state, TextureFilter value) { }
+		public void SetTexture(int stage, Texture texture) { }
 
 		public void Clear(ClearFlags flags, Color color, float z, int stencil) { }
 		public void BeginScene() { }
