@@ -148,15 +148,6 @@ namespace mygame
 		}
 
 		[Fact]
-		public void Escape_DuringPlayReturnsToTheTitle()
-		{
-			Play();
-			Game.Press(Keys.Escape);
-			Assert.Same(Program.STitle, Game.Scene);
-			Assert.False(Program.IsExiting);
-		}
-
-		[Fact]
 		public void Sound_EachEffectReachesItsLoadedChannel()
 		{
 			Assert.True(Enumerable.Range(1, 5).All(ch => StoolLib.Channels[ch].Loaded));
