@@ -75,8 +75,8 @@ namespace mygame
 				}
 			}
 
-			// Key 53 leaves to the title at any time without updating the high score.
-			if (Program.gi.Key(53) > 0)
+			// Escape leaves to the title at any time without updating the high score.
+			if (Program.gi.Key((int)SlimDX.DirectInput.Key.Escape) > 0)
 			{
 				return Program.STitle;
 			}

@@ -40,7 +40,7 @@ namespace mygame
 				return Program.SGame;
 			}
 			// Only a fresh press: the Escape that just left a game does not also quit.
-			if (Program.gi.Key(53) > 0 && Program.gi.KeyEdge(53) > 0)
+			if (Program.gi.Key((int)SlimDX.DirectInput.Key.Escape) > 0 && Program.gi.KeyEdge((int)SlimDX.DirectInput.Key.Escape) > 0)
 				return null;
 			return this;
 		}

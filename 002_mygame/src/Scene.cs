@@ -144,7 +144,7 @@ namespace mygame
 				}
 			}
 			// This key exits to the title from either state without saving the high score.
-			if( Program.gi.Key( 53 ) > 0 )
+			if( Program.gi.Key( (int)SlimDX.DirectInput.Key.Escape ) > 0 )
 			{
 				return Program.STitle;
 			}

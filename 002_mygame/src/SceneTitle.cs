@@ -45,7 +45,7 @@ namespace mygame
 				return Program.SGame;
 			}
 			// ゲームから戻ったEscapeでは終了しない
-			if( Program.gi.Key( 53 ) > 0 && Program.gi.KeyEdge( 53 ) > 0 )
+			if( Program.gi.Key( (int)SlimDX.DirectInput.Key.Escape ) > 0 && Program.gi.KeyEdge( (int)SlimDX.DirectInput.Key.Escape ) > 0 )
 				return null;
 			return this;
 		}
