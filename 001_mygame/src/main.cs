@@ -26,7 +26,7 @@ namespace mygame
 		                           Color4? Col = null)
 		{
 			//変換行列
-			Matrix scale_;
+			Matrix trans;
 			Vector3 scenter;
 			
 			//中心位置(スプライト協調)
@@ -36,16 +36,16 @@ namespace mygame
 			if (!Col.HasValue)
 				Col = new Color4(1.0f, 1.0f, 1.0f,1);
 			//scale
-			scale_ = scale.HasValue ? Matrix.Scaling(scale.Value.X, scale.Value.Y, 1.0f) : Matrix.Identity;
+			trans = scale.HasValue ? Matrix.Scaling(scale.Value.X, scale.Value.Y, 1.0f) : Matrix.Identity;
 			//ZRotate
 			if (angle != 0.0f)
-				scale_ *= Matrix.RotationZ((float) (angle*Math.PI/180.0));
+				trans *= Matrix.RotationZ((float) (angle*Math.PI/180.0));
 			//目的地に移動
-			scale_.M41 = center.X;
-			scale_.M42 = center.Y;
-			scale_.M43 = center.Z;
+			trans.M41 = center.X;
+			trans.M42 = center.Y;
+			trans.M43 = center.Z;
 			
-			Program.spr.Transform = scale_;
+			Program.spr.Transform = trans;
 			Program.spr.Draw(Program.maintex, sprrect, scenter, null,Col.Value);
 		}
 	}
