@@ -334,14 +334,14 @@ namespace mygame
 			//初期化
 			Vertexes = new Vertex[MaxVertexLen];
 			Indexes = new int[MaxIndexLen];
-			VertexLen = IndexLen = Cached = Drown = 0;
+			VertexLen = IndexLen = Cached = Drawn = 0;
 		}
 
 		//描画が実際に必要になるか、バッファが超えているかチェックして
 		//アプリケーション側での分岐を容易にする
-		public bool ToBeDrown()
+		public bool ToBeDrawn()
 		{
-			Drown++;
+			Drawn++;
 			//↓ここ短絡評価，頂点が埋まってからインデックス数も判定するので
 			if (VertexLen < MaxVertexLen_*Threshold_/100 && IndexLen < MaxIndexLen_*Threshold_/100)
 			{
@@ -405,7 +405,7 @@ namespace mygame
 		public int[] Indexes;
 
 		public int Cached;
-		public int Drown;
+		public int Drawn;
 
 		public void Dispose()
 		{

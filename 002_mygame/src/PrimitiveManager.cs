@@ -37,15 +37,15 @@ namespace mygame
 			Vertexes = new Vertex[MaxVertexLen];
 			Indexes = new int[MaxIndexLen];
 			VertexLen = IndexLen = 0;
-			Cached = Drown = 0;
+			Cached = Drawn = 0;
 		}
 
 		public int Cached;
-		public int Drown;
+		public int Drawn;
 
-		public bool ToBeDrown()
+		public bool ToBeDrawn()
 		{
-			Drown++;
+			Drawn++;
 			// Returns true once either buffer reaches Threshold percent. Cached counts the calls
 			// that said to keep batching.
 			if (VertexLen < MaxVertexLen_ * Threshold_ / 100 &&

@@ -207,17 +207,17 @@ namespace mygame
 		{
 			PrimitiveManager pm = new PrimitiveManager(Program.dev, 10, 20, 50);
 			pm.PushVertexes(new Vertex[4], 4);
-			Assert.False(pm.ToBeDrown());
+			Assert.False(pm.ToBeDrawn());
 			pm.PushVertex(new Vertex());
-			Assert.True(pm.ToBeDrown());
+			Assert.True(pm.ToBeDrawn());
 			pm.Draw();
 			pm.PushIndex(new int[10], 10);
-			Assert.True(pm.ToBeDrown());
+			Assert.True(pm.ToBeDrawn());
 			Assert.Equal(0, pm.VertexLen);
 
 			PrimitiveManager capped = new PrimitiveManager(Program.dev, 10, 10, 150);
 			capped.PushVertexes(new Vertex[9], 9);
-			Assert.False(capped.ToBeDrown());
+			Assert.False(capped.ToBeDrawn());
 		}
 	}
 }
