@@ -161,7 +161,7 @@ namespace mygame
 					Vector3 s = new Vector3(statelog[i].pos, 0);
 					// Older trail entries (low i) are darker; the newest approaches full green and
 					// blue with half red.
-					Color4 col = new Color4((float)(i) / (float)statelog.Count / 2, (float)(i) / (float)statelog.Count, (float)(i) / (float)statelog.Count, 1);
+					Color4 col = new Color4((float)i / statelog.Count / 2, (float)i / statelog.Count, (float)i / statelog.Count, 1);
 					GMisc.DrawSpr(rec, s, new Vector2(16, 16), 0f, new Vector2(right ? 1 : -1, 1), col);
 				}
 				GMisc.DrawSpr(rec, pos, new Vector2(16, 16), 0f, new Vector2(right ? 1 : -1, 1), new Color4(1f, 0.8f, 0.8f, 0.8f));

@@ -134,7 +134,7 @@ namespace mygame
 					// sep[combo-1] stays in range because combo 8 and up take the other branch.
 					int[] sep = { 0, 2, 4, 5, 7, 9, 11 };
 					// Pitch in Hz for a 44100 Hz base; combo 5 uses 7 semitones, about 66075.
-					float frq = 44100f * (float)Math.Pow(2.0, (double)sep[combo - 1] / 12.0);
+					float frq = 44100f * (float)Math.Pow(2.0, sep[combo - 1] / 12.0);
 					// Stopped first so the new pitch applies to a fresh play of the tone.
 					StoolLib.STStop(2);
 					StoolLib.STSetPitch(2, (int)frq);

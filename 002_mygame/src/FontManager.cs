@@ -89,7 +89,7 @@ namespace mygame
 
 			float xpos = x, ypos = y;
 
-			float w = (float)fd.width * scale, h = (float)fd.height * scale;
+			float w = fd.width * scale, h = fd.height * scale;
 
 			dev_.SetTexture(0, fd.fonttex);
 			dev_.VertexFormat = VertexFormat.Position | VertexFormat.Texture1 | VertexFormat.Diffuse;
@@ -147,8 +147,8 @@ namespace mygame
 			}
 
 			// Draw resets these counts, so the shared buffer starts empty on the next call.
-			pm.VertexLen = (int)cnt * 4;
-			pm.IndexLen = (int)cnt * 6;
+			pm.VertexLen = cnt * 4;
+			pm.IndexLen = cnt * 6;
 
 			pm.Draw();
 		}

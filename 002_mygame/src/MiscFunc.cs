@@ -9,7 +9,7 @@ namespace mygame
 		/// </summary>
 		public static PointF[] CreatePointArray(params float[] f)
 		{
-			PointF[] p = new PointF[(int)f.Length/2];
+			PointF[] p = new PointF[f.Length/2];
 
 			for (int i = 0; i + 1 < f.Length; i+= 2)
 			{

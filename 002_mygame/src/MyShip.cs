@@ -186,8 +186,8 @@ namespace mygame
 				Vector3 cpos = new Vector3(statelog[i].pos, 0);
 				// Color4 takes alpha first. Alpha stays 0.5 while red and green rise with i, so
 				// older samples look bluer.
-				Color4 col = new Color4((float)0.5f, (float)i / (float)statelog.Count,
-						(float)i / (float)statelog.Count, 1);
+				Color4 col = new Color4(0.5f, (float)i / statelog.Count,
+						(float)i / statelog.Count, 1);
 
 				// Cells are 64x64 in one row. shotstate picks the column, and each sprite is drawn
 				// about its center.
@@ -280,7 +280,7 @@ namespace mygame
 			pm.PushIndex(ind, 6);
 
 			// 残りの軌道
-			vs[0].Color = vs[3].Color = (uint)0xff0000ff;
+			vs[0].Color = vs[3].Color = 0xff0000ff;
 			vs[0].x = vs[3].x = vs[1].x;
 			// Adds 96 px segments after the head until minx. The last one is cut at minx, and its
 			// right-edge color scales with the fraction it covers.
@@ -295,7 +295,7 @@ namespace mygame
 					if (i < 0) i = 0;
 					vs[1].x = vs[2].x = Program.SGame.minx;
 					vs[1].Color = vs[2].Color =
-						(uint)0xff0000ff | (uint)((int)i * 0x010100);
+						0xff0000ff | (uint)(i * 0x010100);
 					
 				}
 				
