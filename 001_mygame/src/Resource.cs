@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using System.Windows.Forms;
 using SlimDX.Direct3D9;
 
@@ -31,7 +30,6 @@ namespace mygame
 		{
 			Texture tmp = null;
 
-			Assembly pg = System.Reflection.Assembly.GetExecutingAssembly();
 			string resourceName = path;
 			// The resource name is the path up to its first dot; a dot at index 0 is kept.
 			if (resourceName.IndexOf('.') > 0)
@@ -73,7 +71,6 @@ namespace mygame
 		{
 			Texture tmp = null;
 
-			Assembly pg = System.Reflection.Assembly.GetExecutingAssembly();
 			string resourceName = path;
 			ii = new ImageInformation();
 			if (resourceName.IndexOf('.') > 0)
