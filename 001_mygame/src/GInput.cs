@@ -13,7 +13,7 @@ namespace mygame
 	//for Buttons
 	internal class GInput : IDisposable
 	{
-		private const int BUTTON_MAX_ = 17;
+		private const int BUTTON_MAX_ = (int) GI_BUTTON.GI_BUTTON_MAX;
 		private Form form_;
 		private bool FullScreen_;
 		private int DeviceID_;
@@ -230,7 +230,7 @@ namespace mygame
 					var state = Joystick_.GetCurrentState();
 					// Joystick buttons occupy slots 0 to 13 and the three mouse buttons are
 					// written to slots 14 to 16 below.
-					for (i = 0; i <= 13; i++)
+					for (i = 0; i <= (int) GI_BUTTON.GI_DOWN; i++)
 						ButtonEdgeState_[i] = ButtonState_[i];
 					//方向キー
 					ButtonEdgeState_[(int) GI_BUTTON.GI_LEFT] ^=
@@ -243,7 +243,7 @@ namespace mygame
 						ButtonState_[(int) GI_BUTTON.GI_DOWN] = state.Y < 1000 - 10*Sense_ ? 0 : 1;
 					//ボタン
 					var buttons = state.GetButtons();
-					for (i = 0; i <= 9; i++)
+					for (i = 0; i <= (int) GI_BUTTON.GI_BUTTON10; i++)
 					{
 						if (i < buttons.Length)
 							ButtonEdgeState_[i] ^= ButtonState_[i] = buttons[i] ? 1 : 0;
@@ -265,7 +265,7 @@ namespace mygame
 						var state = Mouse_.GetCurrentState();
 						for (i = 0; i < 3; i++)
 						{
-							var j = i + 14;
+							var j = i + (int) GI_BUTTON.GI_LBUTTON;
 							ButtonEdgeState_[j] = ButtonState_[j];
 							ButtonEdgeState_[j] ^= ButtonState_[j] = state.IsPressed(i) ? 1 : 0;
 						}

@@ -57,7 +57,7 @@ namespace mygame
 	static class FontManager
 	{
 		//フォントの種類数
-		private const int types = 1;
+		private const int types = (int) FONT_TYPE.FONT_MAX;
 
 		public enum FONT_TYPE
 		{

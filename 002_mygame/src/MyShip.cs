@@ -265,7 +265,7 @@ namespace mygame
 			if (h > 32) h = 32;
 			// Head length cycles from 0 to 86.4 px over loglen frames. Its left edge brightens
 			// with the same phase, so phase 5 gives 0xff7f7fff.
-			len = (count[0] % loglen) / 10.0f;
+			len = (count[0] % loglen) / (float)loglen;
 			vs[0].x = vs[3].x = pos.X + 10;
 			vs[1].x = vs[2].x = vs[0].x + len * 96;
 			vs[0].y = vs[1].y = pos.Y - h;
